@@ -233,7 +233,7 @@ namespace VALTELOR.Models
             {
                 case ModelType.NX:
                     return "pack://application:,,,/UI/Assets/DeviceNB.png";
-                case ModelType.TS:
+                case ModelType.AIO:
                 case ModelType.DT:
                     return "pack://application:,,,/UI/Assets/DeviceDTAIO.png";
                 default:

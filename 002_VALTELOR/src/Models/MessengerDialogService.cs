@@ -1,4 +1,4 @@
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
 using VALTELOR.Models.Interfaces;
 using WpfUILib.UI.Service.Dialog;
 

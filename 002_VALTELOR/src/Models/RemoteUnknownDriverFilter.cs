@@ -2,7 +2,7 @@ using VALTELOR.Kernel;
 using System.Collections.Generic;
 using System.Linq;
 using NLog;
-using static VALTELOR.Kernel.Enumeration;
+using VALTELOR.Kernel.Enumeration;
 
 namespace VALTELOR.Models
 {

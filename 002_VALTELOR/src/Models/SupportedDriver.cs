@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
-using static VALTELOR.Kernel.Enumeration;
+using VALTELOR.Kernel.Enumeration;
 
 namespace VALTELOR.Models
 {

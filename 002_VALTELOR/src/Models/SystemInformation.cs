@@ -1,6 +1,6 @@
 using VALTELOR.Models.Interfaces;
 using System.Collections.Generic;
-using static VALTELOR.Kernel.Enumeration;
+using VALTELOR.Kernel.Enumeration;
 
 namespace VALTELOR.Models
 {

@@ -1,8 +1,8 @@
 using CCSharpUtils.Environment;
 using CCSharpUtils.IO;
 using CCSharpUtils.Registry;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using VALTELOR.Enums;
 using VALTELOR.Kernel.Parameter;
 using VALTELOR.Models;

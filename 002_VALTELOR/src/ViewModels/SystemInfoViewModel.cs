@@ -1,4 +1,4 @@
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using VALTELOR.Models;
 using VALTELOR.Models.Interfaces;
 using System;

@@ -1,4 +1,4 @@
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using VALTELOR.Kernel.Parameter;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using NLog;
 using System.IO;
 using System.Reflection;
-using static VALTELOR.Kernel.Enumeration;
+using VALTELOR.Kernel.Enumeration;
 
 namespace VALTELOR.Models.Update
 {

@@ -5,7 +5,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using static VALTELOR.Kernel.Enumeration;
+using VALTELOR.Kernel.Enumeration;
 
 namespace VALTELOR.Models.Update
 {

@@ -1,5 +1,3 @@
-using CCSharpUtils.Download;
-
 using VALTELOR.Kernel.Enumeration;
 
 namespace VALTELOR.Models.Update

@@ -24,15 +24,15 @@ namespace VALTELOR.UI.Converters
             var para = (string)parameter;
             switch (severity)
             {
-                case DriverSeverity.Urgent:
+                case DriverSeverity.HIGH:
                     statusString = LanguageHelper.Instance.GetLocalizedString("Urgent");
                     fillColor = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 255, 39, 39));
                     break;
-                case DriverSeverity.Recommend:
+                case DriverSeverity.MEDIUM:
                     statusString = LanguageHelper.Instance.GetLocalizedString("Recommend");
                     fillColor = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 255, 215, 0));
                     break;
-                case DriverSeverity.Optional:
+                case DriverSeverity.LOW:
                     statusString = LanguageHelper.Instance.GetLocalizedString("Optional");
                     fillColor = new SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 0, 255, 144));
                     break;
