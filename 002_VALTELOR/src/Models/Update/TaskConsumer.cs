@@ -10,7 +10,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using static VALTELOR.Kernel.Enumeration;
+using VALTELOR.Kernel.Enumeration;
 
 namespace VALTELOR.Models.Update
 {
@@ -128,7 +128,8 @@ namespace VALTELOR.Models.Update
         public void Enqueue(IUpdatable task)
         {
             // The install stage decrements this counter once per dequeued install, whatever the
-            // outcome.
+            // outcome; a task whose download or check fails never gets there, so the download
+            // stage decrements it for that task.
             _totalInstallTaskCount++;
             var queue = new Queue<IUpdatable>();
             queue.Enqueue(task);
@@ -228,6 +229,11 @@ namespace VALTELOR.Models.Update
                             else
                             {
                                 _downloadSemaphore.Release();
+                            }
+
+                            if (isError)
+                            {
+                                _totalInstallTaskCount -= 1;
                             }
                         }
 
@@ -453,7 +459,8 @@ namespace VALTELOR.Models.Update
 
         /// <summary>
         /// Maps failures to error codes instead of throwing, and also stores the code on the task.
-        /// A web timeout maps to ConnectionTimeout; any other web error maps to NetworkFailed.
+        /// A web timeout maps to ConnectionTimeOut; any other web error maps to
+        /// UnableToConnectToTheInternet.
         /// </summary>
         private UpdateErrorCode Download(IUpdatable updateTask)
         {
@@ -472,7 +479,7 @@ namespace VALTELOR.Models.Update
             catch (WebException ex)
             {
                 _logger.Error(ex, "[Download] Update failed with Web exception");
-                errorCode = ex.Status == WebExceptionStatus.Timeout ? UpdateErrorCode.ConnectionTimeout : UpdateErrorCode.NetworkFailed;
+                errorCode = ex.Status == WebExceptionStatus.Timeout ? UpdateErrorCode.ConnectionTimeOut : UpdateErrorCode.UnableToConnectToTheInternet;
                 updateTask.SetUpdateFailed(errorCode);
             }
             catch (System.Exception ex)
@@ -509,7 +516,8 @@ namespace VALTELOR.Models.Update
 
         /// <summary>
         /// Polls about every millisecond until cancellation. A new semaphore is created when the
-        /// thread starts and disposed when the loop ends.
+        /// thread starts. It is left undisposed when the loop ends, because Dispose releases it
+        /// after the cancellation that ends the loop.
         /// </summary>
         private void MonitorDownloadQueue()
         {
@@ -525,8 +533,6 @@ namespace VALTELOR.Models.Update
                     DequeueDownloadTaskThenExecute();
                     Thread.Sleep(1);
                 }
-
-                _downloadSemaphore.Dispose();
             }
             catch (Exception ex)
             {
@@ -548,8 +554,6 @@ namespace VALTELOR.Models.Update
                     DequeueInstallTaskThenExecute();
                     Thread.Sleep(1);
                 }
-
-                _installSemaphore.Dispose();
             }
             catch (Exception ex)
             {
