@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
+using VALTELOR.Kernel.Enumeration;
+using VALTELOR.Kernel.Parameter;
+using VALTELOR.Models.Update;
+using VALTELOR.ViewModels;
+using Xunit;
+
+namespace VALTELOR.Tests
+{
+    public class InstallJobTests
+    {
+        /// <summary>
+        /// Packs an install command that leaves installed.txt in its folder and exits with the
+        /// given code, and returns the package's file:// link, named with a hash that is right
+        /// or not.
+        /// </summary>
+        private static string MakePackage(string name, int exitCode, bool rightHash = true)
+        {
+            var work = Directory.CreateTempSubdirectory().FullName;
+            var zip = Path.Combine(work, "package.zip");
+            using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
+            {
+                var script = archive.CreateEntry("install.sh");
+                // rwx for the owner, so that the extracted script can be run.
+                script.ExternalAttributes = Convert.ToInt32("700", 8) << 16;
+                using var writer = new StreamWriter(script.Open());
+                writer.Write($"#!/bin/sh\necho ran > installed.txt\nexit {exitCode}\n");
+            }
+            var hash = rightHash ? Convert.ToHexString(SHA256.HashData(File.ReadAllBytes(zip)))[..16].ToLowerInvariant() : "0000";
+            var package = Path.Combine(work, $"{name}_V1.0_001_{hash}.zip");
+            File.Move(zip, package);
+            return new Uri(package).AbsoluteUri;
+        }
+
+        /// <summary>
+        /// Runs one driver's Update through the locator's TaskConsumer and waits for its end.
+        /// </summary>
+        private static async Task<(UpdatableDriverViewModel driver, bool done, bool finished, string packageFolder)> Update(object catalogueEntry)
+        {
+            var response = Catalogue.Response(catalogueEntry);
+            var packageFolder = Path.Combine(AppParameter.AssemblyRootPath, response.Internal_category, response.Vendor, response.FileName);
+            if (Directory.Exists(packageFolder))
+            {
+                Directory.Delete(packageFolder, true);
+            }
+            var consumer = Catalogue.NewLocator(new TestMachineInfo()).TaskConsumer;
+            var driver = new UpdatableDriverViewModel(consumer, new UpdatableDriver(response));
+            var ended = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            consumer.UpdateDone += task => ended.TrySetResult(true);
+            consumer.UpdateError += task => ended.TrySetResult(false);
+            try
+            {
+                driver.Update.Execute(null);
+                var done = await ended.Task.WaitAsync(TimeSpan.FromSeconds(30));
+                return (driver, done, consumer.IsFinished, packageFolder);
+            }
+            finally
+            {
+                consumer.Dispose();
+            }
+        }
+
+        [Fact]
+        public async Task DownloadsChecksExtractsAndRunsTheInstallCommand()
+        {
+            var link = MakePackage("Tool", 0);
+
+            var (driver, done, finished, packageFolder) = await Update(Catalogue.Driver(1, "Tool", "Unknown", link: link));
+
+            Assert.True(done);
+            Assert.True(finished);
+            Assert.Equal(UpdateState.Finished, driver.State);
+            Assert.Equal(UpdateErrorCode.NoError, driver.ErrorCode);
+            Assert.True(File.Exists(Path.Combine(packageFolder, "installed.txt")));
+        }
+
+        [Fact]
+        public async Task APackageWhoseHashDiffersIsNotInstalledAndEndsTheBatch()
+        {
+            var link = MakePackage("Corrupt", 0, rightHash: false);
+
+            var (driver, done, finished, packageFolder) = await Update(Catalogue.Driver(1, "Corrupt", "Unknown", link: link));
+
+            Assert.False(done);
+            Assert.True(finished);
+            Assert.Equal(UpdateErrorCode.DownloadedDataCorrupted, driver.ErrorCode);
+            Assert.Equal(UpdateState.Failed, driver.State);
+            Assert.False(Directory.Exists(packageFolder));
+        }
+    }
+}
