@@ -1,4 +1,6 @@
+using CCSharpUtils.Diagnostics;
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Security.Cryptography;
@@ -90,6 +92,42 @@ namespace VALTELOR.Tests
             Assert.Equal(UpdateErrorCode.DownloadedDataCorrupted, driver.ErrorCode);
             Assert.Equal(UpdateState.Failed, driver.State);
             Assert.False(Directory.Exists(packageFolder));
+        }
+
+        [Theory]
+        [InlineData(1, "install.sh", UpdateErrorCode.UnknownError)]
+        [InlineData(0, "missing.sh", UpdateErrorCode.CannotFindFileSpecified)]
+        public async Task AFailingOrMissingInstallCommandFailsTheDriver(int exitCode, string installCommand, UpdateErrorCode expectedError)
+        {
+            var link = MakePackage("Outcome", exitCode);
+
+            var (driver, done, finished, packageFolder) = await Update(Catalogue.Driver(1, "Outcome", "Unknown", link: link, install: installCommand));
+
+            Assert.False(done);
+            Assert.True(finished);
+            Assert.Equal(expectedError, driver.ErrorCode);
+            Assert.Equal(UpdateState.Failed, driver.State);
+        }
+
+        /// <summary>
+        /// Ends as a Windows installer would; a Linux process cannot exit with 3010.
+        /// </summary>
+        private class ExitingProcess : IProcess
+        {
+            public int StartProcess(ProcessStartInfo processStartInfo, out string message)
+            {
+                message = "";
+                return 3010;
+            }
+        }
+
+        [Fact]
+        public void ExitCode3010CountsAsInstalled()
+        {
+            var installer = Path.Combine(Directory.CreateTempSubdirectory().FullName, "setup.exe");
+            File.WriteAllText(installer, "");
+
+            new ExecutableUpdater(new ExitingProcess()).Install(installer, "");
         }
     }
 }
