@@ -102,6 +102,35 @@ namespace VALTELOR.Tests
             Assert.Equal(UpdateCompletionStatus.Finished, status.CompleteStatus);
         }
 
+        [Fact]
+        public void FactoryModeIsReadFromTheProcessFlowSectionAndInstallsWithoutATick()
+        {
+            var iniPath = AppParameter.AsProcFCFilePath + ".ini";
+            Directory.CreateDirectory(Path.GetDirectoryName(iniPath));
+            WriteThreeCameras();
+            var navigation = new NavigationRecorder();
+            var locator = Catalogue.NewLocator(new TestMachineInfo(), navigation);
+            var status = locator.StatusPresentation;
+            try
+            {
+                File.WriteAllText(iniPath, "[Other]\nFinished = 0\n[ProcessFlow]\nFinished = 1\n");
+                Assert.False(status.CheckFactoryMode());
+                File.WriteAllText(iniPath, "[Other]\nFinished = 1\n[ProcessFlow]\nFinished = 0\n");
+                status.IsFactoryMode = status.CheckFactoryMode();
+
+                status.GetUpdateDrivers.Execute(Catalogue.Model);
+
+                Assert.True(status.IsFactoryMode);
+                Assert.Equal(new[] { "Views/SelectionPage.xaml", "Views/InstallingPage.xaml" }, navigation.Pages);
+                Assert.Equal(3, status.UpdatableDrivers.Count);
+            }
+            finally
+            {
+                locator.TaskConsumer.Dispose();
+                File.Delete(iniPath);
+            }
+        }
+
         private static void WriteDriverList(params (string name, bool ticked)[] drivers)
             => File.WriteAllText(AppParameter.DriverListPath, JsonConvert.SerializeObject(new SystemDriver
             {

@@ -1,8 +1,10 @@
 using CCSharpUtils.Diagnostics;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using VALTELOR.Kernel.Enumeration;
@@ -107,6 +109,44 @@ namespace VALTELOR.Tests
             Assert.True(finished);
             Assert.Equal(expectedError, driver.ErrorCode);
             Assert.Equal(UpdateState.Failed, driver.State);
+        }
+
+        [Fact]
+        public async Task TheErrorReportListsTheFailedDriverAndUntickedOnesAreNotQueued()
+        {
+            var unticked = Catalogue.Driver(3, "Unticked", "Unknown", link: MakePackage("Unticked", 0));
+            var untickedFolder = Path.Combine(AppParameter.AssemblyRootPath, "Drivers", "Vendor", Catalogue.Response(unticked).FileName);
+            if (Directory.Exists(untickedFolder))
+            {
+                Directory.Delete(untickedFolder, true);
+            }
+            Catalogue.Write(new[] { Catalogue.Driver(1, "Good", "Unknown", link: MakePackage("Good", 0)), Catalogue.Driver(2, "Corrupt", "Unknown", link: MakePackage("Corrupt", 0, rightHash: false)), unticked },
+                new Dictionary<string, int[]> { ["Camera"] = new[] { 1, 2, 3 } });
+            var locator = Catalogue.NewLocator(new TestMachineInfo());
+            var status = locator.StatusPresentation;
+            try
+            {
+                status.GetUpdateDrivers.Execute(Catalogue.Model);
+                status.UpdatableDrivers.Single(x => x.Name == "Unticked").NeedUpdate = false;
+
+                status.UpdateDrivers.Execute(null);
+                // Every ticked driver must have ended too: one may not be queued yet when the other ends.
+                var deadline = DateTime.Now.AddSeconds(30);
+                while ((!locator.TaskConsumer.IsFinished || status.UpdatableDrivers.Any(x => x.State != UpdateState.Finished && x.State != UpdateState.Failed)) && DateTime.Now < deadline)
+                {
+                    await Task.Delay(50);
+                }
+
+                Assert.Equal(UpdateState.Finished, status.UpdatableDrivers.Single(x => x.Name == "Good").State);
+                Assert.DoesNotContain(status.UpdatableDrivers, x => x.Name == "Unticked");
+                Assert.False(Directory.Exists(untickedFolder));
+                var error = Assert.Single(status.ErrorInformation.ErrorList);
+                Assert.Equal(("Corrupt", "1.0", "00000003"), (error.DriverName, error.Version, error.ErrorCode));
+            }
+            finally
+            {
+                locator.TaskConsumer.Dispose();
+            }
         }
 
         /// <summary>
