@@ -41,9 +41,10 @@ namespace VALTELOR.Tests
         }
 
         /// <summary>
-        /// Runs one driver's Update through the locator's TaskConsumer and waits for its end.
+        /// Deletes the folder that the driver's package is extracted to, left by an earlier test,
+        /// and returns its path.
         /// </summary>
-        private static async Task<(UpdatableDriverViewModel driver, bool done, bool finished, string packageFolder)> Update(object catalogueEntry)
+        private static string ClearPackageFolder(object catalogueEntry)
         {
             var response = Catalogue.Response(catalogueEntry);
             var packageFolder = Path.Combine(AppParameter.AssemblyRootPath, response.Internal_category, response.Vendor, response.FileName);
@@ -51,6 +52,16 @@ namespace VALTELOR.Tests
             {
                 Directory.Delete(packageFolder, true);
             }
+            return packageFolder;
+        }
+
+        /// <summary>
+        /// Runs one driver's Update through the locator's TaskConsumer and waits for its end.
+        /// </summary>
+        private static async Task<(UpdatableDriverViewModel driver, bool done, bool finished, string packageFolder)> Update(object catalogueEntry)
+        {
+            var response = Catalogue.Response(catalogueEntry);
+            var packageFolder = ClearPackageFolder(catalogueEntry);
             var consumer = Catalogue.NewLocator(new TestMachineInfo()).TaskConsumer;
             var driver = new UpdatableDriverViewModel(consumer, new UpdatableDriver(response));
             var ended = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
@@ -115,11 +126,7 @@ namespace VALTELOR.Tests
         public async Task TheErrorReportListsTheFailedDriverAndUntickedOnesAreNotQueued()
         {
             var unticked = Catalogue.Driver(3, "Unticked", "Unknown", link: MakePackage("Unticked", 0));
-            var untickedFolder = Path.Combine(AppParameter.AssemblyRootPath, "Drivers", "Vendor", Catalogue.Response(unticked).FileName);
-            if (Directory.Exists(untickedFolder))
-            {
-                Directory.Delete(untickedFolder, true);
-            }
+            var untickedFolder = ClearPackageFolder(unticked);
             Catalogue.Write(new[] { Catalogue.Driver(1, "Good", "Unknown", link: MakePackage("Good", 0)), Catalogue.Driver(2, "Corrupt", "Unknown", link: MakePackage("Corrupt", 0, rightHash: false)), unticked },
                 new Dictionary<string, int[]> { ["Camera"] = new[] { 1, 2, 3 } });
             var locator = Catalogue.NewLocator(new TestMachineInfo());
