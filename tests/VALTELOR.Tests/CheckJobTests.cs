@@ -50,6 +50,21 @@ namespace VALTELOR.Tests
         }
 
         [Fact]
+        public void ARecordForAnotherModelOnlyRemovesNothing()
+        {
+            WriteThreeCameras();
+            var otherModel = new InstalledDriver();
+            otherModel.InstalledDriverList.Add(new InstalledDriverContent { DriverName = "Camera A", Version = "2.0" });
+            File.WriteAllText(AppParameter.InstalledDriverListPath, JsonConvert.SerializeObject(new Dictionary<string, InstalledDriver> { ["Other"] = otherModel }));
+            var status = Catalogue.NewLocator(new TestMachineInfo()).StatusPresentation;
+
+            status.GetUpdateDrivers.Execute(Catalogue.Model);
+
+            Assert.Equal(new[] { "Camera A", "Camera B", "Camera C" }, status.UpdatableDrivers.Select(x => x.Name));
+            Assert.Equal("Camera A", Assert.Single(Catalogue.ReadInstalled()["Other"].InstalledDriverList).DriverName);
+        }
+
+        [Fact]
         public void ShowingAllDriversOffersTheWholeModelAndLeavesTheRecordsAlone()
         {
             Catalogue.Write(new[] { Catalogue.Driver(1, "Unmatched Audio", "HW_ID", hwIds: new[] { @"PCI\VEN_9" }), Catalogue.Driver(2, "Installed Camera", "Unknown") },

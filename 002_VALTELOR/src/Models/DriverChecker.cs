@@ -26,8 +26,9 @@ namespace VALTELOR.Models
         public bool IsShowingAllDrivers { get; set; }
 
         /// <summary>
-        /// selectedModelName must be a key in the ids file and, when filtering, also in the
-        /// installed record file, or the dictionary lookup throws KeyNotFoundException.
+        /// selectedModelName must be a key in the ids file, or the dictionary lookup throws
+        /// KeyNotFoundException. A model with no entry in the installed record file has nothing
+        /// recorded to remove.
         /// </summary>
         public List<UpdatableDriver> GetUpdateTask(string selectedModelName)
         {
@@ -57,7 +58,7 @@ namespace VALTELOR.Models
                 var installedModelAndDrivers = _fileStreamInstalledDriver.ReadFile(installedDriverListPath);
                 var removeRecordList = new List<InstalledDriverContent>();
                 // Each record removes at most one matching entry from the offered list.
-                foreach (var driver in installedModelAndDrivers[selectedModelName].InstalledDriverList)
+                foreach (var driver in installedModelAndDrivers.GetValueOrDefault(selectedModelName)?.InstalledDriverList ?? new List<InstalledDriverContent>())
                 {
                     //只要判斷名稱和版本是否吻合即可
                     var availableDriver = updatableDriverList.Where(x => x.Name == driver.DriverName && x.Version == driver.Version);
