@@ -1,5 +1,6 @@
 using CCSharpUtils.Diagnostics;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -18,11 +19,11 @@ namespace VALTELOR.Tests
     public class InstallJobTests
     {
         /// <summary>
-        /// Packs an install command that leaves installed.txt in its folder and exits with the
-        /// given code, and returns the package's file:// link, named with a hash that is right
-        /// or not.
+        /// Packs an install command that runs the given shell lines first, leaves installed.txt in
+        /// its folder and exits with the given code, and returns the package's file:// link, named
+        /// with a hash that is right or not.
         /// </summary>
-        private static string MakePackage(string name, int exitCode, bool rightHash = true)
+        private static string MakePackage(string name, int exitCode, bool rightHash = true, string firstLines = "")
         {
             var work = Directory.CreateTempSubdirectory().FullName;
             var zip = Path.Combine(work, "package.zip");
@@ -32,7 +33,7 @@ namespace VALTELOR.Tests
                 // rwx for the owner, so that the extracted script can be run.
                 script.ExternalAttributes = Convert.ToInt32("700", 8) << 16;
                 using var writer = new StreamWriter(script.Open());
-                writer.Write($"#!/bin/sh\necho ran > installed.txt\nexit {exitCode}\n");
+                writer.Write($"#!/bin/sh\n{firstLines}echo ran > installed.txt\nexit {exitCode}\n");
             }
             var hash = rightHash ? Convert.ToHexString(SHA256.HashData(File.ReadAllBytes(zip)))[..16].ToLowerInvariant() : "0000";
             var package = Path.Combine(work, $"{name}_V1.0_001_{hash}.zip");
@@ -120,6 +121,74 @@ namespace VALTELOR.Tests
             Assert.True(finished);
             Assert.Equal(expectedError, driver.ErrorCode);
             Assert.Equal(UpdateState.Failed, driver.State);
+        }
+
+        [Fact]
+        public async Task ACancelledDriverDoesNotHoldTheBatch()
+        {
+            var consumer = Catalogue.NewLocator(new TestMachineInfo()).TaskConsumer;
+            var driver = new UpdatableDriverViewModel(consumer, new UpdatableDriver(Catalogue.Response(Catalogue.Driver(1, "Cancelled", "Unknown", link: MakePackage("Cancelled", 0)))));
+            var cancelled = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            consumer.UpdateCanceled += task => cancelled.TrySetResult(true);
+            try
+            {
+                driver.CancelDownload();
+                driver.Update.Execute(null);
+                await cancelled.Task.WaitAsync(TimeSpan.FromSeconds(30));
+
+                Assert.True(consumer.IsFinished);
+            }
+            finally
+            {
+                consumer.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The first driver's install waits for a file, so the second waits for the install slot
+        /// and the low one stays in the install queue while the urgent one is queued after it.
+        /// </summary>
+        [Fact]
+        public async Task AMoreUrgentDriverQueuedLaterInstallsBeforeALessUrgentOne()
+        {
+            var work = Directory.CreateTempSubdirectory().FullName;
+            var go = Path.Combine(work, "go");
+            var order = Path.Combine(work, "order.txt");
+            var consumer = Catalogue.NewLocator(new TestMachineInfo()).TaskConsumer;
+            var downloaded = new ConcurrentBag<string>();
+            var installed = new ConcurrentBag<string>();
+            consumer.DownloadDone += task => downloaded.Add(task.ProductCode);
+            consumer.UpdateDone += task => installed.Add(task.ProductCode);
+            UpdatableDriverViewModel Driver(int id, string severity, string firstLines = "")
+                => new UpdatableDriverViewModel(consumer, new UpdatableDriver(Catalogue.Response(Catalogue.Driver(id, $"Queued{id}", "Unknown", severity: severity,
+                    link: MakePackage($"Queued{id}", 0, firstLines: firstLines + $"echo {id} >> {order}\n")))));
+            async Task Until(Func<bool> condition)
+            {
+                var deadline = DateTime.Now.AddSeconds(30);
+                while (!condition() && DateTime.Now < deadline)
+                {
+                    await Task.Delay(20);
+                }
+                Assert.True(condition());
+            }
+            try
+            {
+                Driver(1, "HIGH", $"for i in $(seq 600); do [ -f {go} ] && break; sleep 0.05; done\n").Update.Execute(null);
+                Driver(2, "HIGH").Update.Execute(null);
+                Driver(3, "LOW").Update.Execute(null);
+                await Until(() => downloaded.Contains("3"));
+                Driver(4, "HIGH").Update.Execute(null);
+                await Until(() => downloaded.Contains("4"));
+                File.WriteAllText(go, "");
+
+                await Until(() => installed.Count == 4);
+                Assert.Equal(new[] { "1", "2", "4", "3" }, File.ReadAllLines(order));
+            }
+            finally
+            {
+                File.WriteAllText(go, "");
+                consumer.Dispose();
+            }
         }
 
         [Fact]

@@ -127,10 +127,6 @@ namespace VALTELOR.Models.Update
         /// <param name="task">The task that will be download and update.</param>
         public void Enqueue(IUpdatable task)
         {
-            // The install stage decrements this counter once per dequeued install, whatever the
-            // outcome; a task whose download or check fails never gets there, so the download
-            // stage decrements it for that task.
-            _totalInstallTaskCount++;
             var queue = new Queue<IUpdatable>();
             queue.Enqueue(task);
             Enqueue(queue);
@@ -192,6 +188,7 @@ namespace VALTELOR.Models.Update
                 {
                     updateTask.SetUpdateState(UpdateState.Idle);
                     _downloadSemaphore.Release();
+                    Interlocked.Decrement(ref _totalInstallTaskCount);
                     UpdateCanceled?.Invoke(updateTask);
                     return;
                 }
@@ -231,9 +228,10 @@ namespace VALTELOR.Models.Update
                                 _downloadSemaphore.Release();
                             }
 
-                            if (isError)
+                            // A failed or cancelled download never reaches the install stage.
+                            if (isError || updateTask.IsCanceled)
                             {
-                                _totalInstallTaskCount -= 1;
+                                Interlocked.Decrement(ref _totalInstallTaskCount);
                             }
                         }
 
@@ -278,7 +276,14 @@ namespace VALTELOR.Models.Update
 
                 if (updateTask != null)
                 {
-                    CanInstallNow(updateTask);
+                    // A more urgent task still queued or downloading goes first: this one goes
+                    // back to the install queue for a later pass.
+                    if (!CanInstallNow(updateTask))
+                    {
+                        EnqueueInstallTask(updateTask);
+                        return;
+                    }
+
                     _installSemaphore.Wait();
 
                     Task.Factory.StartNew(() =>
@@ -314,7 +319,7 @@ namespace VALTELOR.Models.Update
                             }
 
                             // Lowered after every install attempt, whether it succeeded or failed.
-                            _totalInstallTaskCount -= 1;
+                            Interlocked.Decrement(ref _totalInstallTaskCount);
                         }
 
                         if (isExitWithoutSemaphoreRelease)
@@ -371,27 +376,33 @@ namespace VALTELOR.Models.Update
             if (updateTask != null)
             {
                 Downloading.Add(updateTask);
-                var errorCode = Download(updateTask);
-                
-                if (errorCode == UpdateErrorCode.NoError)
+                try
                 {
-                    if (updateTask.Validate())
+                    var errorCode = Download(updateTask);
+
+                    if (errorCode == UpdateErrorCode.NoError)
                     {
-                        EnqueueInstallTask(updateTask);
+                        if (updateTask.Validate())
+                        {
+                            EnqueueInstallTask(updateTask);
+                        }
+                        else
+                        {
+                            errorCode = UpdateErrorCode.DownloadedDataCorrupted;
+                            updateTask.SetUpdateFailed(errorCode);
+                            throw new UpdateFailException(errorCode);
+                        }
                     }
-                    else
+                    else if (errorCode != UpdateErrorCode.Cancelled)
                     {
-                        errorCode = UpdateErrorCode.DownloadedDataCorrupted;
-                        updateTask.SetUpdateFailed(errorCode);
                         throw new UpdateFailException(errorCode);
                     }
                 }
-                else if (errorCode != UpdateErrorCode.Cancelled)
+                finally
                 {
-                    throw new UpdateFailException(errorCode);
+                    // A failed download leaves too, or it would hold back less urgent installs.
+                    Downloading.Remove(updateTask);
                 }
-
-                Downloading.Remove(updateTask);
             }
         }
 
@@ -571,6 +582,9 @@ namespace VALTELOR.Models.Update
         private void EnqueueNewTask(IUpdatable task)
         {
             DownloadQueue[task.Priority].Enqueue(task);
+            // The install stage lowers this count once per dequeued install, whatever the
+            // outcome; the download stage lowers it for a task that never gets there.
+            Interlocked.Increment(ref _totalInstallTaskCount);
             _logger.Info($"Enqueue {task} to [{task.Priority}] queue.");
         }
 
@@ -606,7 +620,12 @@ namespace VALTELOR.Models.Update
         {
             var canInstall = false;
             // A lower Priority number means more urgent.
-            var higherPriorityInstalling = InstallQueue.Where(x => x.Priority < updateTask.Priority).Any();
+            // Locked, as the download stage may add to the queue meanwhile.
+            bool higherPriorityInstalling;
+            lock (_installQueueLock)
+            {
+                higherPriorityInstalling = InstallQueue.Where(x => x.Priority < updateTask.Priority).Any();
+            }
 
             // Can update while it is downloading small priority task
             var higherPriorityDownloading = Downloading.Where(x => x.Priority < updateTask.Priority).Any();
