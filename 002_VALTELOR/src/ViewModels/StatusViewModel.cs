@@ -259,7 +259,7 @@ namespace VALTELOR.ViewModels
                 // returns null when the key is missing, and opening it writable needs admin
                 // rights.
                 var localMachine = Registry.LocalMachine; var subKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
-                var startPath = localMachine.OpenSubKey(subKey, true);
+                using var startPath = localMachine.OpenSubKey(subKey, true);
                 if (startPath != null && (string)startPath.GetValue(AppParameter.AsProcFCName) != null)
                 {
                     startPath.DeleteValue(AppParameter.AsProcFCName); startPath.Close();
@@ -320,6 +320,7 @@ namespace VALTELOR.ViewModels
 
             _navigationService.NavigateTo(new Uri("Views/InstallingPage.xaml", UriKind.Relative), new CultureInfo(CultureInfo.CurrentCulture.Name));
             _logger.Debug("Ready to update");
+            IsUpdating = true;
             // Priority orders only how the tasks are queued. They run in parallel, so they can
             // finish in any order.
             UpdatableDrivers.OrderBy(x => x.Priority).ToList().ForEach(x =>
@@ -439,8 +440,7 @@ namespace VALTELOR.ViewModels
         }
         /// <summary>
         /// Merges the versions just installed into the record for SelectedSupportedModel. Only
-        /// checked drivers without errors count when the model already has an entry or the file is
-        /// new.
+        /// checked drivers without errors count.
         /// </summary>
         private Dictionary<string, InstalledDriver> GetInstalledDriverDictionary()
         {
@@ -484,7 +484,7 @@ namespace VALTELOR.ViewModels
                                 }
                                 // An empty stored list never enters the loop, so the driver is
                                 // appended here instead.
-                                if (driverCount == 0)
+                                if (installedDriverInfo.InstalledDriverList.Count == 0)
                                 {
                                     _logger.Debug("Add driver to InstalledDriverJson with new selected model");
                                     installedDriverInfo.InstalledDriverList.Add(new InstalledDriverContent
@@ -508,8 +508,11 @@ namespace VALTELOR.ViewModels
                             // Builds the new model's entry from UpdatableDrivers.
                             foreach (var updatableDriver in UpdatableDrivers)
                             {
-                                _logger.Debug("Add driver to InstalledDriverJson with new selected model");
-                                installedDriverListContents.Add(new InstalledDriverContent { DriverName = updatableDriver.Name, Version = updatableDriver.Version });
+                                if (updatableDriver.NeedUpdate && updatableDriver.ErrorCode == UpdateErrorCode.NoError)
+                                {
+                                    _logger.Debug("Add driver to InstalledDriverJson with new selected model");
+                                    installedDriverListContents.Add(new InstalledDriverContent { DriverName = updatableDriver.Name, Version = updatableDriver.Version });
+                                }
                             }
                             installedDriverDictionary.Add(_valtelorConfigInfoViewModel.SelectedSupportedModel, new InstalledDriver { InstalledDriverList = installedDriverListContents });
                         }
@@ -543,6 +546,11 @@ namespace VALTELOR.ViewModels
             // it is queued onto the UI dispatcher.
             Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() =>
             {
+                // A callback queued behind the one that ended the batch finds it ended already.
+                if (!IsUpdating)
+                {
+                    return;
+                }
                 IsUpdating = !_taskConsumer.IsFinished;
                 if (!IsUpdating)
                 {
