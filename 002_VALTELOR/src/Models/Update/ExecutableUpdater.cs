@@ -94,23 +94,26 @@ namespace VALTELOR.Models.Update
                 var folderName = Directory.GetParent(executablePath).Name;
                 var newPath = Path.Combine(tmpFolderPath, folderName);
 
-                // If a folder with that name already exists in temp, it is reused without copying
-                // again.
-                if (!Directory.Exists(newPath))
+                // A folder with that name left in temp by an earlier run may be stale or a partial
+                // copy, so it is removed and the installer copied afresh.
+                if (Directory.Exists(newPath))
                 {
-                    Directory.CreateDirectory(newPath);
-                    // The \\?\ prefix lets the source tree be read past the normal path length
-                    // limit. The destination is the shorter temp path.
-                    CopyDirectory(longPathSpecifier + targetPath, newPath, true);
-                    _logger.Debug("Path too long, copy folder to temp folder");
+                    Directory.Delete(newPath, true);
                 }
+
+                Directory.CreateDirectory(newPath);
+                // The \\?\ prefix lets the source tree be read past the normal path length
+                // limit. The destination is the shorter temp path.
+                CopyDirectory(longPathSpecifier + targetPath, newPath, true);
+                _logger.Debug("Path too long, copy folder to temp folder");
 
                 // The file name is taken after the last backslash, so executablePath must use
                 // backslash separators.
                 var fileName = executablePath.Substring(executablePath.LastIndexOf('\\') + 1);
                 executablePath = Path.Combine(newPath, fileName);
-                // After relocation the working directory is the temp root, not the copied folder.
-                targetPath = tmpFolderPath;
+                // After relocation the installer runs in the copied folder, so its relative paths
+                // still resolve.
+                targetPath = newPath;
             }
 
             var processStartInfo
