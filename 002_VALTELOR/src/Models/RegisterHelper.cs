@@ -21,7 +21,7 @@ namespace VALTELOR.Models
             try
             {
                 string key = regkey.Split('\\')[regkey.Split('\\').Length - 1];
-                string path = regkey.Replace(key, "");
+                string path = regkey.Substring(0, regkey.Length - key.Length);
                 if (otherkey == null)
                 {
                     value = Registry.GetValue(path, key);

@@ -26,13 +26,22 @@ namespace VALTELOR.ViewModels
 
         public void NavigateTo(Uri navigateTargetUri, CultureInfo cultureInfo)
         {
-            CurrentPage = PageUriToPageType(navigateTargetUri);
+            // A null target is resolved to the page already shown by the overload below.
+            if (navigateTargetUri != null)
+            {
+                CurrentPage = PageUriToPageType(navigateTargetUri);
+            }
             NavigateTo(navigateTargetUri, cultureInfo, null);
         }
 
         public void NavigateTo(Uri navigateTargetUri, CultureInfo cultureInfo, object parameter)
         {
             var frame = MainWindow.ContentFrame;
+            // Until the main window has made its frame there is nothing to navigate.
+            if (frame == null)
+            {
+                return;
+            }
 
             // A null target re-navigates to the page already shown.
             if (navigateTargetUri is null)
@@ -46,11 +55,8 @@ namespace VALTELOR.ViewModels
             frame.FlowDirection = cultureInfo.TwoLetterISOLanguageName.Equals("he", StringComparison.OrdinalIgnoreCase) ||
                               cultureInfo.TwoLetterISOLanguageName.Equals("ar", StringComparison.OrdinalIgnoreCase) ?
                                 FlowDirection.RightToLeft : FlowDirection.LeftToRight;
-            if (frame != null)
-            {
-                CurrentPage = PageUriToPageType(navigateTargetUri);
-                frame.Navigate(navigateTargetUri, parameter);
-            }
+            CurrentPage = PageUriToPageType(navigateTargetUri);
+            frame.Navigate(navigateTargetUri, parameter);
         }
 
         private void ClearHistory(Frame frame)
