@@ -123,6 +123,19 @@ namespace VALTELOR.Tests
             Assert.Equal(UpdateState.Failed, driver.State);
         }
 
+        /// <summary>
+        /// Waits up to 30 seconds for the condition, which must then hold.
+        /// </summary>
+        private static async Task Until(Func<bool> condition)
+        {
+            var deadline = DateTime.Now.AddSeconds(30);
+            while (!condition() && DateTime.Now < deadline)
+            {
+                await Task.Delay(20);
+            }
+            Assert.True(condition());
+        }
+
         [Fact]
         public async Task ACancelledDriverDoesNotHoldTheBatch()
         {
@@ -162,15 +175,6 @@ namespace VALTELOR.Tests
             UpdatableDriverViewModel Driver(int id, string severity, string firstLines = "")
                 => new UpdatableDriverViewModel(consumer, new UpdatableDriver(Catalogue.Response(Catalogue.Driver(id, $"Queued{id}", "Unknown", severity: severity,
                     link: MakePackage($"Queued{id}", 0, firstLines: firstLines + $"echo {id} >> {order}\n")))));
-            async Task Until(Func<bool> condition)
-            {
-                var deadline = DateTime.Now.AddSeconds(30);
-                while (!condition() && DateTime.Now < deadline)
-                {
-                    await Task.Delay(20);
-                }
-                Assert.True(condition());
-            }
             try
             {
                 Driver(1, "HIGH", $"for i in $(seq 600); do [ -f {go} ] && break; sleep 0.05; done\n").Update.Execute(null);
@@ -207,11 +211,7 @@ namespace VALTELOR.Tests
 
                 status.UpdateDrivers.Execute(null);
                 // Every ticked driver must have ended too: one may not be queued yet when the other ends.
-                var deadline = DateTime.Now.AddSeconds(30);
-                while ((!locator.TaskConsumer.IsFinished || status.UpdatableDrivers.Any(x => x.State != UpdateState.Finished && x.State != UpdateState.Failed)) && DateTime.Now < deadline)
-                {
-                    await Task.Delay(50);
-                }
+                await Until(() => locator.TaskConsumer.IsFinished && status.UpdatableDrivers.All(x => x.State == UpdateState.Finished || x.State == UpdateState.Failed));
 
                 Assert.Equal(UpdateState.Finished, status.UpdatableDrivers.Single(x => x.Name == "Good").State);
                 Assert.DoesNotContain(status.UpdatableDrivers, x => x.Name == "Unticked");
