@@ -57,7 +57,7 @@ namespace VALTELOR.Models
         public Dictionary<string, List<string>> Hw_id { get; set; } = new();
 
         /// <summary>
-        /// Example: link "x/Foo_V1.2Sub4_001_ab.zip" gives PackageName "Foo_V1.2Sub4_001_ab", SHA56
+        /// Example: link "x/Foo_V1.2Sub4_001_ab.zip" gives PackageName "Foo_V1.2Sub4_001_ab", SHA256
         /// "ab", FileName "Foo_V1.2Sub4_001", SerialNumber "001", DriverName "Foo", Version "1.2"
         /// and SubVersion 4.
         /// </summary>
@@ -65,11 +65,11 @@ namespace VALTELOR.Models
         {
             PackageName = Path.GetFileNameWithoutExtension(_link);
 
-            //get sha56
+            //get sha256
             int splitIndex = PackageName.LastIndexOf("_");
             // A package name with no underscore leaves splitIndex at -1, and the FileName
             // Substring below throws ArgumentOutOfRangeException.
-            SHA56 = PackageName.Substring(splitIndex + 1);
+            SHA256 = PackageName.Substring(splitIndex + 1);
 
             //get file name
             FileName = PackageName.Substring(0, splitIndex);
@@ -104,7 +104,7 @@ namespace VALTELOR.Models
         public string FileName { get; private set; }
 
         [NotMapped]
-        public string SHA56 { get; private set; }
+        public string SHA256 { get; private set; }
 
         [NotMapped]
         public string Version { get; private set; }

@@ -16,7 +16,7 @@ namespace VALTELOR.Tests
             var response = Catalogue.Response(Catalogue.Driver(1, "Any", "Unknown", link: link));
 
             Assert.Equal((fileName, driverName, version, subVersion, serial, hash),
-                (response.FileName, response.DriverName, response.Version, response.SubVersion, response.SerialNumber, response.SHA56));
+                (response.FileName, response.DriverName, response.Version, response.SubVersion, response.SerialNumber, response.SHA256));
         }
 
         [Fact]

@@ -26,8 +26,7 @@ namespace VALTELOR.Models.Update
             FileSize = driverRepackResponse.Size;
             ID = driverRepackResponse.Id;
             Category = driverRepackResponse.Category;
-            // SHA256 is read from the response member SHA56.
-            SHA256 = driverRepackResponse.SHA56;
+            SHA256 = driverRepackResponse.SHA256;
             InstallBatchFilePath = driverRepackResponse.InstallBatchFilePath;
             UninstallBatchFilePath = driverRepackResponse.UninstallBatchFilePath;
             Mechanism = driverRepackResponse.Mechanism;
