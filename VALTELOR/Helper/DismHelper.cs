@@ -22,10 +22,10 @@ namespace VALTELOR.Helper
             try
             {
                 // Fixed path that assumes Windows is installed on C:.
-                string dismDLLPath = @"C:\windows\system32\dism.exe";
+                string dismPath = @"C:\windows\system32\dism.exe";
                 string arguments = @"/Online /Get-Drivers /Format:list";
 
-                ProcessStartInfo processStartInfo = CommonProcessStartInfo.GetRedirectAdminProcessWithSilentMode(dismDLLPath, arguments, "");
+                ProcessStartInfo processStartInfo = CommonProcessStartInfo.GetRedirectAdminProcessWithSilentMode(dismPath, arguments, "");
 
                 DotNetProcess dotNetProcess = new DotNetProcess();
                 string outputText = "";

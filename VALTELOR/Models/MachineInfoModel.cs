@@ -45,7 +45,7 @@ namespace VALTELOR.Models
         /// </summary>
         public static Dictionary<SetupDiGetDeviceRegistryProperty, List<string>> GetDeviceProperties()
         {
-            List<SetupDiGetDeviceRegistryProperty> quary_prop = new List<SetupDiGetDeviceRegistryProperty>
+            List<SetupDiGetDeviceRegistryProperty> queryProperties = new List<SetupDiGetDeviceRegistryProperty>
             {
             SetupDiGetDeviceRegistryProperty.SPDRP_DRIVER,
             SetupDiGetDeviceRegistryProperty.SPDRP_HARDWAREID,
@@ -54,10 +54,10 @@ namespace VALTELOR.Models
         };
 
             var properties =
-            HardwareHelper.GetDeviceProperties(quary_prop, DIGCF.DIGCF_PRESENT | DIGCF.DIGCF_ALLCLASSES);
+            HardwareHelper.GetDeviceProperties(queryProperties, DIGCF.DIGCF_PRESENT | DIGCF.DIGCF_ALLCLASSES);
 
             var filteredProperties = new Dictionary<SetupDiGetDeviceRegistryProperty, List<string>>();
-            quary_prop.ForEach(prop => filteredProperties.Add(prop, new List<string>()));
+            queryProperties.ForEach(prop => filteredProperties.Add(prop, new List<string>()));
             // The device description list sets the loop bound. If another list is shorter, the
             // read below throws and that device is skipped.
             for (int device = 0; device < properties[SetupDiGetDeviceRegistryProperty.SPDRP_DEVICEDESC].Count; device++)

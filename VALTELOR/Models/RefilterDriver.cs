@@ -53,10 +53,10 @@ namespace VALTELOR.Models
         {
             string driverDetailsRepackResponse = File.ReadAllText(AppParameter.ConfigPath);
             List<DriverDetailResponse> drivers = new List<DriverDetailResponse>();
-            Dictionary<string, Dictionary<string, List<int>>> responseXlsx = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, List<int>>>>(File.ReadAllText(AppParameter.IdsPath));
+            Dictionary<string, Dictionary<string, List<int>>> allModelAndDrivers = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, List<int>>>>(File.ReadAllText(AppParameter.IdsPath));
             // A model name missing from the ids file throws KeyNotFoundException outside the try,
             // so the exception reaches the caller.
-            Dictionary<string, List<int>> idsToQueryConfig = responseXlsx[selectedModelName];
+            Dictionary<string, List<int>> idsToQueryConfig = allModelAndDrivers[selectedModelName];
 
             try
             {
@@ -104,13 +104,13 @@ namespace VALTELOR.Models
         private List<DriverDetailResponse> GetSingleCategoryDrivers(int[] idsToQueryConfig, string driversDetails)
         {
             // match id from driver repack list
-            List<DriverDetailResponse> testDriver = JsonConvert.DeserializeObject<List<DriverDetailResponse>>(driversDetails);
+            List<DriverDetailResponse> allDrivers = JsonConvert.DeserializeObject<List<DriverDetailResponse>>(driversDetails);
             List<DriverDetailResponse> drivers = new List<DriverDetailResponse>();
             var os = _machineInfo.GetMachineInfo(MachineInfoType.Os);
             int indexOfIDsQueryConfig = 0;
             while (indexOfIDsQueryConfig < idsToQueryConfig.Count())
             {
-                drivers.Add(testDriver.Where(x => x.Id == idsToQueryConfig[indexOfIDsQueryConfig]).First());
+                drivers.Add(allDrivers.Where(x => x.Id == idsToQueryConfig[indexOfIDsQueryConfig]).First());
                 indexOfIDsQueryConfig++;
             }
             return drivers;

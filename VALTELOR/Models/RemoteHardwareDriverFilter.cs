@@ -117,13 +117,13 @@ namespace VALTELOR.Models
             if (IsUpdatable(response, device, sameID))
             {
                 // Matches the exact, ordered hardware ID sequence of the device.
-                var x = matchingDrivers.Where(d => d.Hw_id.SequenceEqual(device.HardwareIDs));
+                var sameDeviceDrivers = matchingDrivers.Where(d => d.Hw_id.SequenceEqual(device.HardwareIDs));
                 // Software_and_Utility keeps a single entry per device, replaced only by a
                 // strictly higher version. Other categories always append, so one device can
                 // appear more than once.
-                if (x.Any() && response.Category == DriverCategory.Software_and_Utility)
+                if (sameDeviceDrivers.Any() && response.Category == DriverCategory.Software_and_Utility)
                 {
-                    var first = x.First();
+                    var first = sameDeviceDrivers.First();
                     if (new Version(response.Version) > new Version(first.MatchRemoteVersion))
                     {
                         matchingDrivers.Remove(first);

@@ -28,7 +28,7 @@ namespace VALTELOR.Models.Update
         private static readonly int _maxInstallTask = 1;
 
         private readonly ILogger _logger = LogManager.GetCurrentClassLogger();
-        private readonly object _downaloadQueueLock = new object();
+        private readonly object _downloadQueueLock = new object();
         private readonly object _installQueueLock = new object();
 
         private CancellationTokenSource _cts = new CancellationTokenSource();
@@ -142,7 +142,7 @@ namespace VALTELOR.Models.Update
             {
                 // The lock covers both the duplicate check and the insert, so concurrent callers
                 // cannot queue the same product twice.
-                lock (_downaloadQueueLock)
+                lock (_downloadQueueLock)
                 {
                     // A null queue throws here and is only logged by the catch below. If a task's
                     // Priority is out of range, the remaining tasks in the batch are not queued
@@ -168,7 +168,7 @@ namespace VALTELOR.Models.Update
 
             // Only the dequeue holds the lock. The semaphore wait below happens outside it, so
             // Enqueue is not blocked while a download runs.
-            lock (_downaloadQueueLock)
+            lock (_downloadQueueLock)
             {
                 updateTask = DequeueDownloadTask();
             }
@@ -343,7 +343,7 @@ namespace VALTELOR.Models.Update
 
         /// <summary>
         /// Takes the first task from the lowest-numbered non-empty level, or returns null when all
-        /// levels are empty. The caller must hold _downaloadQueueLock.
+        /// levels are empty. The caller must hold _downloadQueueLock.
         /// </summary>
         internal IUpdatable DequeueDownloadTask()
         {
