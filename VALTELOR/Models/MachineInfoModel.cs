@@ -114,8 +114,7 @@ namespace VALTELOR.Models
                     string DriverVersion = _localregistry.GetValue(target_path, "DriverVersion");
                     string InfPath = _localregistry.GetValue(target_path, "InfPath");
                     Driver DriverClass = new Driver(driverName, DriverVersion, InfPath);
-                    CCSharpUtils.Hardware.Models.Device d = new CCSharpUtils.Hardware.Models.Device(HardwareID, CompatibleID, DriverClass);
-                    result.Add(d);
+                    result.Add(new CCSharpUtils.Hardware.Models.Device(HardwareID, CompatibleID, DriverClass));
                 }
                 catch (Exception ex)
                 {

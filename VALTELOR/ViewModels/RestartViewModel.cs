@@ -87,10 +87,9 @@ namespace VALTELOR.ViewModels
                 _logger.Info($"Registry Runonce and Rebooting");
                 if (!_statusViewModel.IsShowingAllDrivers)
                 {
-                    var item = Process.GetCurrentProcess().MainModule;
                     // The path is wrapped in quotes so that an install path containing spaces is
                     // read as a single command.
-                    SpecificPathRegistryHelper.RunApplicationOnceAfterRebooting(_registry, "\"" + item!.FileName + "\"");
+                    SpecificPathRegistryHelper.RunApplicationOnceAfterRebooting(_registry, "\"" + Process.GetCurrentProcess().MainModule!.FileName + "\"");
                 }
                 _operationSystem.Reboot();
             }

@@ -258,11 +258,10 @@ namespace VALTELOR.ViewModels
                 // Entering factory mode removes the helper's Run entry from HKLM. OpenSubKey
                 // returns null when the key is missing, and opening it writable needs admin
                 // rights.
-                var localMachine = Registry.LocalMachine; var subKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
-                using var startPath = localMachine.OpenSubKey(subKey, true);
-                if (startPath != null && (string)startPath.GetValue(AppParameter.AsProcFCName) != null)
+                using var runKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+                if (runKey != null && (string)runKey.GetValue(AppParameter.AsProcFCName) != null)
                 {
-                    startPath.DeleteValue(AppParameter.AsProcFCName); startPath.Close();
+                    runKey.DeleteValue(AppParameter.AsProcFCName);
                 }
             }
 
@@ -392,7 +391,7 @@ namespace VALTELOR.ViewModels
                 {
                     foreach (var installDriver in installDriverDict.ToList())
                     {
-                        if (installDriver.Key is var model && model == selectedModel)
+                        if (installDriver.Key == selectedModel)
                         {
                             foreach (var driverInfo in installDriver.Value.InstalledDriverList.ToList())
                             {
@@ -521,7 +520,7 @@ namespace VALTELOR.ViewModels
             }
             else
             {
-                _logger.Trace("Install driver count: " + UpdatableDrivers.Count.ToString());
+                _logger.Trace("Install driver count: " + UpdatableDrivers.Count);
                 foreach (var updatableDriver in UpdatableDrivers)
                 {
                     if (updatableDriver.NeedUpdate && updatableDriver.ErrorCode == UpdateErrorCode.NoError)

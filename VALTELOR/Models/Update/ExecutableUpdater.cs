@@ -74,11 +74,10 @@ namespace VALTELOR.Models.Update
         private void LaunchProcess(string executablePath, string argument)
         {
             string targetPath = Directory.GetParent(executablePath).FullName;
-            var folderPath = targetPath;
             // Walks the whole folder tree before launching. An unreadable subfolder makes this
             // throw.
-            var longestItem = FindLongestItem(folderPath);
-            _logger.Trace($"Longest item in {folderPath} is: {longestItem}");
+            var longestItem = FindLongestItem(targetPath);
+            _logger.Trace($"Longest item in {targetPath} is: {longestItem}");
             
             if (longestItem.Length > _maxPath)
             {
@@ -127,7 +126,7 @@ namespace VALTELOR.Models.Update
             if (exitCode != 0)
             {
                 // ExitCode is set so Install can decide which codes to ignore.
-                throw new UpdateException($"\nError code: {exitCode.ToString()}\nMessage: {message}")
+                throw new UpdateException($"\nError code: {exitCode}\nMessage: {message}")
                 { ExitCode = exitCode };
             }
         }

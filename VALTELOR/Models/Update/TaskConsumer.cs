@@ -577,7 +577,7 @@ namespace VALTELOR.Models.Update
         /// still counts as a duplicate. Tasks already downloading or installing are not checked.
         /// </summary>
         private IEnumerable<IUpdatable> FindDuplicatedTask(IUpdatable task)
-            => DownloadQueue.SelectMany(pair => pair.Value.Where(x => x.ProductCode == task.ProductCode).Select(x => x));
+            => DownloadQueue.SelectMany(pair => pair.Value.Where(x => x.ProductCode == task.ProductCode));
 
         private void EnqueueNewTask(IUpdatable task)
         {
