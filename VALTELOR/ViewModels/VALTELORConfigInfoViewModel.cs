@@ -130,7 +130,7 @@ namespace VALTELOR.ViewModels
         public bool IsValidOS
         {
             get => _isValidOS;
-            internal set => SetProperty(ref _isValidOS, value); // <-- Use SetProperty from the base class
+            internal set => SetProperty(ref _isValidOS, value);
         }
         public bool InvalidOSClose { get; set; }
         #endregion
@@ -180,7 +180,7 @@ namespace VALTELOR.ViewModels
         public bool IsShowingAllDrivers
         {
             get => _isShowingAllDrivers;
-            set => SetProperty(ref _isShowingAllDrivers, value); // <-- Use SetProperty from the base class
+            set => SetProperty(ref _isShowingAllDrivers, value);
         }
     }
 }
