@@ -39,10 +39,10 @@ namespace VALTELOR.Kernel.Extension
                 } while (!item.Equals(itemToRemove));
 
                 //讓資料多個執行緒塞回去，不然量大非常慢
-                Parallel.ForEach(itemsToReAdd, new Action<T>((T t) =>
+                Parallel.ForEach(itemsToReAdd, (T t) =>
                 {
                     self.Add(t);
-                }));
+                });
             }
             return true;
         }

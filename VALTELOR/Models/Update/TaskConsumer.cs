@@ -519,8 +519,8 @@ namespace VALTELOR.Models.Update
 
         private void InitializeThread()
         {
-            DownloadThread = new Thread(new ThreadStart(MonitorDownloadQueue));
-            InstallThread = new Thread(new ThreadStart(MonitorInstallQueue));
+            DownloadThread = new Thread(MonitorDownloadQueue);
+            InstallThread = new Thread(MonitorInstallQueue);
 
             _logger.Trace("Consumer thread initialization done.");
         }
